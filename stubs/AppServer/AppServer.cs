@@ -50,9 +50,12 @@ namespace AppServer
         {
             Print("ProgramLogin", (object)pDataIN);
             pDataOUT = pDataIN;
-            pStError = Empty(pDataIN) ? "Usuario vacio" : "";
+            pStError = "";
             if (Empty(pDataIN))
+            {
+                pStError = "Usuario vacio";
                 return 1;
+            }
             g_login = pDataIN;
             return 0;
         }
@@ -97,7 +100,7 @@ namespace AppServer
             Received("EjecutarSQL", (object)pDataIN);
             pDataOUT = pDataIN;
             pStError = Empty(pDataIN) ? "Sentencia SQL vacia" : "";
-            return Empty(pDataIN) ? 1 : 0;
+            return pStError.Length > 0 ? 1 : 0;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
