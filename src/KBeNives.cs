@@ -48,6 +48,7 @@ namespace KBeNivesBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             object aList;
+            System.Diagnostics.Stopwatch espera = System.Diagnostics.Stopwatch.StartNew();
 
             try
             {
@@ -72,6 +73,9 @@ namespace KBeNivesBD
             }
             catch (TimeoutException cexctm)
             {
+                // Si se espero la respuesta todo el tiempo de la operacion, el servidor pudo aplicar el delta: no se envia otra vez
+                if (espera.Elapsed >= ((System.ServiceModel.IClientChannel)this.com).OperationTimeout)
+                    throw new COMException(cexctm.GetType().FullName + this.Message);
                 InicializaServer();
                 aList = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aList == null)
@@ -301,6 +305,8 @@ namespace KBeNivesBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBeNivesWCF>(valueA, valueB).Channel;
 
         }
@@ -340,13 +346,13 @@ namespace KBeNivesBD
             {
                 p_data_out = 0;
                 p_txtError = cexc.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exc)
             {
                 p_data_out = 0;
                 p_txtError = exc.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exc)
             {
@@ -546,6 +552,7 @@ namespace KBeNivesBD
         {
             object[] oArrDatosEnviar, pOutDataOUT;
             int RETORNO;
+            System.Diagnostics.Stopwatch espera = System.Diagnostics.Stopwatch.StartNew();
 
             try
             {
@@ -568,6 +575,9 @@ namespace KBeNivesBD
             }
             catch (TimeoutException exc)
             {
+                // Si se espero la respuesta todo el tiempo de la operacion, el servidor pudo ejecutar la sentencia: no se envia otra vez
+                if (espera.Elapsed >= ((System.ServiceModel.IClientChannel)this.com).OperationTimeout)
+                    throw new COMException(exc.GetType().FullName + "  " + this.Message);
                 this.InicializaServer();
                 oArrDatosEnviar = ((object[])(pDataIN));
                 RETORNO = this.com.EjecutarSQL(oArrDatosEnviar, out pOutDataOUT, out pStError);

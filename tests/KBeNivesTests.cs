@@ -1,11 +1,13 @@
 using AppServer;
 using KBeNivesBD;
+using KBeNivesBD.ServiceReference;
 using Midas;
 using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -45,10 +47,10 @@ namespace Tests
             Assert.Equal(0, Login("ana", out dataOut, out error));
         }
 
-        private void RestartServer()
+        private void RestartServer(Type service = null)
         {
             host.Abort();
-            host = KBeNivesWCF.Host(port);
+            host = KBeNivesWCF.Host(port, service);
         }
 
         [Fact]
@@ -157,6 +159,43 @@ namespace Tests
             object dataOut;
             string error;
             Assert.Equal(0, kbe.EjecutarSQL(new object[] { "SELECT 3" }, out dataOut, out error));
+        }
+
+        // The stand-in, but EjecutarSQL and AS_ApplyUpdates answer only after the client's operation timeout (one minute).
+        public class SlowServer : KBeNivesWCF, IKBeNivesWCF
+        {
+            public static int Runs;
+
+            public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+            {
+                Interlocked.Increment(ref Runs);
+                Thread.Sleep(TimeSpan.FromSeconds(65));
+                return base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+            }
+
+            public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+            {
+                Interlocked.Increment(ref Runs);
+                Thread.Sleep(TimeSpan.FromSeconds(65));
+                return base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            }
+        }
+
+        [Fact]
+        public void EjecutarSQLAndAS_ApplyUpdates_TimedOut_AreNotSentAgain()
+        {
+            Login();
+            RestartServer(typeof(SlowServer));
+            kbe.Set_Appserver("localhost", port.ToString());
+            Login();
+            object dataOut, owner = null;
+            string error;
+            int errors;
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => kbe.EjecutarSQL(new object[] { "UPDATE t" }, out dataOut, out error)).Message);
+            kbe.Set_Appserver("localhost", port.ToString());
+            Login();
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => ((IAppServer)kbe).AS_ApplyUpdates("dspSlow", new byte[] { 1 }, -1, out errors, ref owner)).Message);
+            Assert.Equal(2, SlowServer.Runs);
         }
 
         [Fact]

@@ -20,9 +20,9 @@ namespace AppServer
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
 
-        public static ServiceHost Host(int port)
+        public static ServiceHost Host(int port, Type service = null)
         {
-            ServiceHost host = new ServiceHost(typeof(KBeNivesWCF));
+            ServiceHost host = new ServiceHost(service ?? typeof(KBeNivesWCF));
             host.AddServiceEndpoint(typeof(IKBeNivesWCF), new NetTcpBinding(SecurityMode.None),
                 string.Format("net.tcp://localhost:{0}/{1}", port, typeof(IKBeNivesWCF).Name));
             host.Open();
