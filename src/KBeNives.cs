@@ -10,7 +10,7 @@ namespace KBeNivesBD
     [Guid("8D1E8BB8-45D9-4AED-820E-EC08E7A0A3F4")]
     public interface IKBeNives
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string port);
 
         //Controles de progrma
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
@@ -38,8 +38,8 @@ namespace KBeNivesBD
         private Object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         #endregion
@@ -287,7 +287,7 @@ namespace KBeNivesBD
         private void InicializaServer()
         {
             //Inicializa
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
 
             //Envia parametros de login
             int nRetorno = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -298,16 +298,16 @@ namespace KBeNivesBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
 
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
 
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBeNivesWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBeNivesWCF>(server, port).Channel;
 
         }
 
