@@ -62,7 +62,7 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 aList = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -71,11 +71,11 @@ namespace KBeNivesBD
                 else
                     return aList;
             }
-            catch (TimeoutException cexctm)
+            catch (TimeoutException exc)
             {
                 // Si se espero la respuesta todo el tiempo de la operacion, el servidor pudo aplicar el delta: no se envia otra vez
                 if (espera.Elapsed >= ((System.ServiceModel.IClientChannel)this.com).OperationTimeout)
-                    throw new COMException(cexctm.GetType().FullName + this.Message);
+                    throw new COMException(exc.GetType().FullName + this.Message);
                 InicializaServer();
                 aList = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aList == null)
@@ -126,14 +126,14 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 oDataReturned = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oArrParams, ref OwnerData);
                 Params = "";
                 return oDataReturned;
             }
-            catch (TimeoutException cexctm)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 oDataReturned = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oArrParams, ref OwnerData);
@@ -166,7 +166,7 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_DataRequest(ProviderName, oArrParams);
@@ -191,7 +191,7 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetProviderNames();
@@ -216,7 +216,7 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetParams(ProviderName, ref OwnerData);
@@ -241,7 +241,7 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -565,7 +565,7 @@ namespace KBeNivesBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (System.ServiceModel.CommunicationException cexc)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 oArrDatosEnviar = ((object[])(pDataIN));
