@@ -105,7 +105,7 @@ namespace KBeNivesBD
 
 
             object[] oArrParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 oArrParams = ((object[])(Params));
             }
@@ -500,10 +500,7 @@ namespace KBeNivesBD
             try
             {
                 object[] oArrDatosEnviar = ((object[])(pDataIN));
-                int RETORNO = 0;
-
-                RETORNO = this.com.GenerarRMT(oArrDatosEnviar);
-                return RETORNO;
+                return this.com.GenerarRMT(oArrDatosEnviar);
             }
             catch (System.ServiceModel.FaultException exc)
             {
