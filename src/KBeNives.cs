@@ -12,7 +12,7 @@ namespace KBeNivesBD
     {
         void Set_Appserver(string server, string port);
 
-        //Controles de progrma
+        //Controles de programa
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
